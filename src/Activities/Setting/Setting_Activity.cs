@@ -91,8 +91,8 @@ namespace Notepad.Activities.Setting
             if(AppData.AutoSave)
             {
                 AppData.AutoSaveTime = FindViewById<EditText>(Resource.Id.AutoSaveSec).Text;
-                SaveNewData();
             }
+            SaveNewData();
             StartActivity(typeof(Home_Activity));
             Finish();
         }

@@ -9,7 +9,6 @@ using AndroidX.Core.Content;
 using AndroidX.SwipeRefreshLayout.Widget;
 using Notepad.Activities.Home;
 using Notepad.Models;
-using Notepad.Services;
 using System;
 using System.IO;
 using System.Linq;

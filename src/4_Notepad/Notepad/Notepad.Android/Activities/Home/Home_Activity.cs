@@ -5,14 +5,11 @@ using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
-using Android.Graphics.Drawables;
 using Android.OS;
-using Android.Text;
 using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
 using AndroidX.AppCompat.App;
-using AndroidX.AppCompat.Widget;
 using AndroidX.Core.Content;
 using Notepad.Activities.Home;
 using Notepad.Activities.OpenFile;
@@ -57,7 +54,7 @@ namespace Notepad.Activities.Home
         private async Task FENTEFEN()
         {
             TxtMain = FindViewById<EditText>(Resource.Id.TxtMain);
-            menu = new Menu_ControlView(FindViewById<RelativeLayout>(Resource.Id.BtnMenu), this, MenuClick, TxtMain);
+            menu = new Menu_ControlView(FindViewById<RelativeLayout>(Resource.Id.menuMain), this, MenuClick, TxtMain);
             loading = new Loading_ControlView(FindViewById<LinearLayout>(Resource.Id.Loading));
             savefileDialog = new SaveFile_ControlView(
                 FindViewById<LinearLayout>(Resource.Id.SaveFileLayout),
@@ -170,7 +167,7 @@ namespace Notepad.Activities.Home
                             {
                                 using (StreamReader reader = new StreamReader(SavePath))
                                 {
-                                    LastText = TxtMain.Text = await reader.ReadToEndAsync();
+                                    LastText = await reader.ReadToEndAsync();
                                     reader.Close();
                                 }
                                 if (LastText != tempfile._Text)
