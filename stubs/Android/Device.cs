@@ -36,6 +36,8 @@ namespace Android
                 SetSynchronizationContext(this);
                 foreach (Action work in queue.GetConsumingEnumerable())
                 {
+                    if (queue.IsAddingCompleted)
+                        break;
                     try { work(); }
                     catch (Exception e) { Device.Crashes.Add(e); }
                 }
@@ -51,7 +53,11 @@ namespace Android
             catch (InvalidOperationException) { } // the device was switched off
         }
 
-        public void Quit() => queue.CompleteAdding();
+        public void Quit()
+        {
+            queue.CompleteAdding();
+            thread.Join(1000);
+        }
     }
 
     public static class Device

@@ -23,6 +23,8 @@ namespace Notepad.Tests
 
         protected static string TempFile => Path.Combine(Device.AppDataFolder, "temp.slvztemp");
 
+        protected static void WriteSettings(Models.ApplicationDataModel data) => new FentefenService().SetData(data).Wait();
+
         protected static void Start(bool grant = true, string shared = null)
         {
             if (grant)

@@ -26,7 +26,7 @@ namespace Notepad.Tests
             ApplicationDataModel data = new FentefenService().GetData();
             Assert.Equal(("dark", false, "20"), (data.Theme, data.AutoSave, data.AutoSaveTime));
 
-            new FentefenService().SetData(new ApplicationDataModel { Theme = "light", AutoSaveTime = "9" }).Wait();
+            WriteSettings(new ApplicationDataModel { Theme = "light", AutoSaveTime = "9" });
             Boot();
             Start();
             Until(() => Layout() == Resource.Layout.Home_LightLayout);
@@ -162,6 +162,9 @@ namespace Notepad.Tests
             Menu("LiAbout");
             Tap("ReNoSave");
             Until(() => Home("Untitled", "") && Editor(GravityFlags.Left, 18));
+            for (int i = 0; i < 6; i++)
+                Tap("BtnTextSmaller");
+            Until(() => Editor(GravityFlags.Left, 8));
         }
 
         [Fact]
@@ -191,7 +194,7 @@ namespace Notepad.Tests
         public void Job11_AutoSaveRewritesTheOpenFile()
         {
             File.WriteAllText(Storage("a.txt"), "old");
-            new FentefenService().SetData(new ApplicationDataModel { AutoSave = true, AutoSaveTime = "1" }).Wait();
+            WriteSettings(new ApplicationDataModel { AutoSave = true, AutoSaveTime = "1" });
             Start();
             Open("a.txt");
             Type("TxtMain", "typed");

@@ -185,7 +185,7 @@ namespace Notepad.Tests
         [Fact]
         public void LightThemeGivesEveryScreenItsLightLayoutAndStyle()
         {
-            new FentefenService().SetData(new ApplicationDataModel { Theme = "light" }).Wait();
+            WriteSettings(new ApplicationDataModel { Theme = "light" });
             Start(grant: false);
             Until(() => Showing(Resource.Layout.Home_LightLayout, Resource.Style.LightTheme));
             Tap("BorderBtnRequestPermission");
