@@ -73,7 +73,7 @@ namespace Android
 
         static readonly XNamespace android = "http://schemas.android.com/apk/res/android";
         static Looper main;
-        static Type resource;
+        static Dictionary<string, Dictionary<string, int>> resources;
         static readonly List<object> screens = new List<object>();
         static readonly List<Activity> finishing = new List<Activity>();
         static int launching, toastsShown;
@@ -95,7 +95,9 @@ namespace Android
         {
             main?.Quit();
             App = app;
-            resource = app.GetTypes().First(type => type.Name == "Resource" && !type.IsNested);
+            Type resource = app.GetTypes().First(type => type.Name == "Resource" && !type.IsNested);
+            resources = new[] { "Drawable", "Id", "Layout", "Style" }.ToDictionary(kind => kind, kind =>
+                resource.GetNestedType(kind).GetFields().ToDictionary(field => field.Name, field => (int)field.GetValue(null)));
             using (Stream manifest = app.GetManifestResourceStream("AndroidManifest.xml"))
                 PackageName = (string)XDocument.Load(manifest).Root.Attribute("package");
             StorageRoot = Directory.CreateDirectory(Path.Combine(folder, "storage")).FullName;
@@ -214,8 +216,7 @@ namespace Android
             (Top as Activity)?.OnResume();
         }
 
-        static Dictionary<string, int> Ids(string kind) => resource.GetNestedType(kind).GetFields()
-            .ToDictionary(field => field.Name, field => (int)field.GetValue(null));
+        static Dictionary<string, int> Ids(string kind) => resources[kind];
 
         static string Name(string kind, int id) => Ids(kind).FirstOrDefault(pair => pair.Value == id).Key;
 
