@@ -233,6 +233,9 @@ namespace Android
             string name = element.Name.LocalName.Split('.').Last();
             View view = (View)Activator.CreateInstance(typeof(View).Assembly.GetTypes().First(type => type.Name == name && typeof(View).IsAssignableFrom(type)));
             string id = (string)element.Attribute(android + "id");
+            foreach (string size in new[] { "layout_width", "layout_height" })
+                if (element.Attribute(android + size) == null)
+                    throw new InvalidOperationException($"{element.Name.LocalName} {id}: You must supply a {size} attribute.");
             if (id != null)
                 view.Id = ids[id.Substring(id.IndexOf('/') + 1)];
             if (view is TextView text)

@@ -186,6 +186,8 @@ namespace Notepad.Tests
         public void LightThemeGivesEveryScreenItsLightLayoutAndStyle()
         {
             WriteSettings(new ApplicationDataModel { Theme = "light" });
+            Directory.CreateDirectory(Storage("notes"));
+            File.WriteAllText(Storage("a.txt"), "a");
             Start(grant: false);
             Until(() => Showing(Resource.Layout.Home_LightLayout, Resource.Style.LightTheme));
             Tap("BorderBtnRequestPermission");
@@ -194,11 +196,11 @@ namespace Notepad.Tests
             Device.Back();
             UntilOn<Home_Activity>();
             Menu("LiFind");
-            Until(() => Showing(Resource.Layout.OpenFile, Resource.Style.AppTheme2));
+            Until(() => Showing(Resource.Layout.OpenFile, Resource.Style.AppTheme2) && Find<View>("drl") != null && Find<View>("fll") != null);
             Device.Back();
             UntilOn<Home_Activity>();
             Menu("LiConfig");
-            Until(() => Showing(Resource.Layout.layout_savefile, Resource.Style.LightTheme));
+            Until(() => Showing(Resource.Layout.layout_savefile, Resource.Style.LightTheme) && Find<View>("dirLayout") != null);
         }
     }
 }
