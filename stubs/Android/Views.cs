@@ -150,6 +150,7 @@ namespace Android.Widget
 
     public class LinearLayout : ViewGroup { }
     public class RelativeLayout : ViewGroup { }
+    public class ScrollView : ViewGroup { }
     public class ProgressBar : View { }
 
     public class TextView : View
