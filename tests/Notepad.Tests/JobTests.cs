@@ -200,6 +200,13 @@ namespace Notepad.Tests
             Type("TxtMain", "typed");
             Until(() => Home("a.txt*", "typed"));
             Until(() => File.ReadAllText(Storage("a.txt")) == "typed" && Home("a.txt", "typed"));
+            Menu("LiSave");
+            UntilOn<Setting_Activity>();
+            File.WriteAllText(Storage("a.txt"), "outside");
+            Assert.False(Device.WaitFor(() => File.ReadAllText(Storage("a.txt")) == "typed", 2500));
+            Device.Back();
+            Until(() => Text("TxtTitle") == "Saving . . ." && Directory.CreateDirectory(Storage("a.txt")).Exists);
+            Until(() => Device.Toasts.Contains("Auto-save failed"));
         }
 
         [Fact]
@@ -245,6 +252,8 @@ namespace Notepad.Tests
             Menu("LiEditSave");
             Tap("ReNoSave");
             Until(() => Device.Top == null);
+            Device.Settle();
+            Assert.False(File.Exists(TempFile));
         }
 
         [Fact]

@@ -67,7 +67,8 @@ namespace Notepad.Tests
         [Fact]
         public void SaveAsRefusesANameWithoutExtensionAndBackGoesUpThenHome()
         {
-            Directory.CreateDirectory(Storage("Docs/Inner"));
+            for (int i = 0; i < 300; i++)
+                Directory.CreateDirectory(Storage($"Docs/Inner/{i}"));
             Start();
             SaveAs("text");
             Type("savefile_file_name", "noext");
@@ -79,7 +80,12 @@ namespace Notepad.Tests
             Device.Pull("refreshArea");
             Until(() => Items("dirList") == "Inner,New");
             Tap("Inner");
-            Until(() => Text("directory") == "Home/Docs/Inner");
+            Until(() => Text("directory") == "Home/Docs/Inner" && Shown("loading_controller") && Items("dirList") != "");
+            Device.Back();
+            Until(() => Text("directory") == "Home/Docs" && !Shown("loading_controller") && Items("dirList") == "Inner,New");
+            Directory.Delete(Storage("Docs/Inner"), true);
+            Tap("Inner");
+            Until(() => Text("directory") == "Home/Docs/Inner" && Device.Toasts.Contains("This folder can't be opened"));
             Device.Back();
             Until(() => Text("directory") == "Home/Docs");
             Device.Back();
@@ -119,6 +125,8 @@ namespace Notepad.Tests
         public void OpenListsFoldersBeforeFilesGoesBackUpAndRefreshes()
         {
             Directory.CreateDirectory(Storage("B/C"));
+            for (int i = 0; i < 300; i++)
+                File.WriteAllText(Storage($"B/C/{i}.txt"), "");
             File.WriteAllText(Storage("A.txt"), "");
             Start();
             Menu("LiFind");
@@ -129,7 +137,12 @@ namespace Notepad.Tests
             Device.Pull("refresher");
             Until(() => Items("myList") == "C,new.txt,2 B");
             Tap("C");
-            Until(() => Text("FilePath") == "Home/B/C");
+            Until(() => Text("FilePath") == "Home/B/C" && Shown("loading") && Items("myList") != "");
+            Device.Back();
+            Until(() => Text("FilePath") == "Home/B" && !Shown("loading") && Items("myList") == "C,new.txt,2 B");
+            Directory.Delete(Storage("B/C"), true);
+            Tap("C");
+            Until(() => Text("FilePath") == "Home/B/C" && Device.Toasts.Contains("This folder can't be opened"));
             Device.Back();
             Until(() => Text("FilePath") == "Home/B");
             Device.Back();

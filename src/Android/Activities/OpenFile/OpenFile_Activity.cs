@@ -26,6 +26,7 @@ namespace Notepad.Activities.OpenFile
         string basePath = "";
         Loading_ControlView loading;
         LinearLayout myList;
+        int LoadCount; // a load stops adding once a newer one has cleared the list
         protected override void OnCreate(Bundle savedInstanceState)
         {
             AppData = new FentefenService().GetData();
@@ -117,6 +118,7 @@ namespace Notepad.Activities.OpenFile
                 return;
             }
             myList.RemoveAllViews();
+            int load = ++LoadCount;
             loading.Show("Loading");
             Task delay = new Task(() =>
             {
@@ -130,8 +132,19 @@ namespace Notepad.Activities.OpenFile
             {
                 FindViewById<TextView>(Resource.Id.FilePath).Text = "Home/" + CurrentPath.Substring(basePath.Length + 1);
             }
-            string[] files = Directory.GetFiles(CurrentPath);
-            string[] directories = Directory.GetDirectories(CurrentPath);
+            string[] files;
+            string[] directories;
+            try
+            {
+                files = Directory.GetFiles(CurrentPath);
+                directories = Directory.GetDirectories(CurrentPath);
+            }
+            catch
+            {
+                loading.Hide();
+                Toast.MakeText(this, "This folder can't be opened", ToastLength.Short).Show();
+                return;
+            }
             Array.Sort(files, StringComparer.InvariantCulture);
             Array.Sort(directories, StringComparer.InvariantCulture);
             foreach (string fl in directories)
@@ -140,6 +153,10 @@ namespace Notepad.Activities.OpenFile
                 view.FindViewById<TextView>(Resource.Id.item_name).Text = view.FindViewById<LinearLayout>(Resource.Id.drl).TransitionName = new DirectoryInfo(fl).Name;
                 view.FindViewById<LinearLayout>(Resource.Id.drl).Click -= new EventHandler(DirectryClick);
                 view.FindViewById<LinearLayout>(Resource.Id.drl).Click += new EventHandler(DirectryClick);
+                if (load != LoadCount)
+                {
+                    return;
+                }
                 myList.AddView(view);
                 Task tsk = new Task(() =>
                 {
@@ -155,6 +172,10 @@ namespace Notepad.Activities.OpenFile
                 view.FindViewById<LinearLayout>(Resource.Id.fll).TransitionName = new FileInfo(fl).FullName;
                 view.FindViewById<LinearLayout>(Resource.Id.fll).Click -= new EventHandler(FileClick);
                 view.FindViewById<LinearLayout>(Resource.Id.fll).Click += new EventHandler(FileClick);
+                if (load != LoadCount)
+                {
+                    return;
+                }
                 myList.AddView(view);
                 Task tsk = new Task(() =>
                 {
@@ -171,6 +192,7 @@ namespace Notepad.Activities.OpenFile
                 return;
             }
             myList.RemoveAllViews();
+            int load = ++LoadCount;
             loading.Show("Loading");
             Task delay = new Task(() =>
             {
@@ -184,8 +206,19 @@ namespace Notepad.Activities.OpenFile
             {
                 FindViewById<TextView>(Resource.Id.FilePath).Text = "Home/" + CurrentPath.Substring(basePath.Length + 1);
             }
-            string[] files = Directory.GetFiles(CurrentPath);
-            string[] directories = Directory.GetDirectories(CurrentPath);
+            string[] files;
+            string[] directories;
+            try
+            {
+                files = Directory.GetFiles(CurrentPath);
+                directories = Directory.GetDirectories(CurrentPath);
+            }
+            catch
+            {
+                loading.Hide();
+                Toast.MakeText(this, "This folder can't be opened", ToastLength.Short).Show();
+                return;
+            }
             Array.Sort(directories, StringComparer.InvariantCulture);
             Array.Sort(files, StringComparer.InvariantCulture);
             foreach (string fl in directories)
@@ -194,6 +227,10 @@ namespace Notepad.Activities.OpenFile
                 view.FindViewById<TextView>(Resource.Id.item_name).Text = view.FindViewById<LinearLayout>(Resource.Id.drl).TransitionName = new DirectoryInfo(fl).Name;
                 view.FindViewById<LinearLayout>(Resource.Id.drl).Click -= new EventHandler(DirectryClick);
                 view.FindViewById<LinearLayout>(Resource.Id.drl).Click += new EventHandler(DirectryClick);
+                if (load != LoadCount)
+                {
+                    return;
+                }
                 myList.AddView(view);
                 Task tsk = new Task(() =>
                 {
@@ -209,6 +246,10 @@ namespace Notepad.Activities.OpenFile
                 view.FindViewById<LinearLayout>(Resource.Id.fll).TransitionName = new FileInfo(fl).FullName;
                 view.FindViewById<LinearLayout>(Resource.Id.fll).Click -= new EventHandler(FileClick);
                 view.FindViewById<LinearLayout>(Resource.Id.fll).Click += new EventHandler(FileClick);
+                if (load != LoadCount)
+                {
+                    return;
+                }
                 myList.AddView(view);
                 Task tsk = new Task(() =>
                 {

@@ -124,12 +124,14 @@ namespace Notepad.Activities.SaveFile
             }
         }
         string basePath = "";
+        int LoadCount; // a load stops adding once a newer one has cleared the list
         private async void LoadListLight()
         {
 
             if (!IsPermissionGranted())
                 return;
             myList.RemoveAllViews();
+            int load = ++LoadCount;
             loading.Show("Loading");
             var t = new Task(() => Thread.Sleep(10));
             t.Start();
@@ -139,7 +141,17 @@ namespace Notepad.Activities.SaveFile
 
             else
                 FindViewById<TextView>(Resource.Id.directory).Text = @"Home/" + CurrentPath.Substring(basePath.Length + 1);
-            var dirs = Directory.GetDirectories(CurrentPath);
+            string[] dirs;
+            try
+            {
+                dirs = Directory.GetDirectories(CurrentPath);
+            }
+            catch
+            {
+                loading.Hide();
+                Toast.MakeText(this, "This folder can't be opened", ToastLength.Long).Show();
+                return;
+            }
             Array.Sort<string>(dirs, StringComparer.InvariantCulture);
             foreach (var directory in dirs)
             {
@@ -147,6 +159,8 @@ namespace Notepad.Activities.SaveFile
                 child.FindViewById<TextView>(Resource.Id.dirName).Text = child.FindViewById<LinearLayout>(Resource.Id.dirLayout).TransitionName = new DirectoryInfo(directory).Name;
                 child.FindViewById<LinearLayout>(Resource.Id.dirLayout).Click -= DirectryClick;
                 child.FindViewById<LinearLayout>(Resource.Id.dirLayout).Click += DirectryClick;
+                if (load != LoadCount)
+                    return;
                 myList.AddView(child);
                 var tt = new Task(() => Thread.Sleep(1));
                 tt.Start();
@@ -161,6 +175,7 @@ namespace Notepad.Activities.SaveFile
             if (!IsPermissionGranted())
                 return;
             myList.RemoveAllViews();
+            int load = ++LoadCount;
             loading.Show("Loading");
             var t = new Task(() => Thread.Sleep(10));
             t.Start();
@@ -170,7 +185,17 @@ namespace Notepad.Activities.SaveFile
 
             else
                 FindViewById<TextView>(Resource.Id.directory).Text = @"Home/" + CurrentPath.Substring(basePath.Length + 1);
-            var dirs = Directory.GetDirectories(CurrentPath);
+            string[] dirs;
+            try
+            {
+                dirs = Directory.GetDirectories(CurrentPath);
+            }
+            catch
+            {
+                loading.Hide();
+                Toast.MakeText(this, "This folder can't be opened", ToastLength.Long).Show();
+                return;
+            }
             Array.Sort<string>(dirs, StringComparer.InvariantCulture);
             foreach (var directory in dirs)
             {
@@ -178,6 +203,8 @@ namespace Notepad.Activities.SaveFile
                 child.FindViewById<TextView>(Resource.Id.dirName).Text = child.FindViewById<LinearLayout>(Resource.Id.dirLayout).TransitionName = new DirectoryInfo(directory).Name;
                 child.FindViewById<LinearLayout>(Resource.Id.dirLayout).Click -= DirectryClick;
                 child.FindViewById<LinearLayout>(Resource.Id.dirLayout).Click += DirectryClick;
+                if (load != LoadCount)
+                    return;
                 myList.AddView(child);
                 var tt = new Task(() => Thread.Sleep(1));
                 tt.Start();

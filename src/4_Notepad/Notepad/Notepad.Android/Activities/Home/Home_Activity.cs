@@ -216,6 +216,7 @@ namespace Notepad.Activities.Home
             {
                 SaveTemp();
             }
+            AppData.AutoSave = false; // ends this screen's auto-save loop
             base.OnDestroy();
         }
         private async void SaveTemp()
@@ -416,6 +417,8 @@ namespace Notepad.Activities.Home
             }
             else if (status == 3)
             {
+                SavePath = "";
+                TxtMain.Text = ""; // dropped, so OnDestroy keeps no session of it
                 if (File.Exists(System.IO.Path.Combine(FileSystem.AppDataDirectory, "temp.slvztemp")))
                 {
                     File.Delete(System.IO.Path.Combine(FileSystem.AppDataDirectory, "temp.slvztemp"));
@@ -447,7 +450,7 @@ namespace Notepad.Activities.Home
                     }
                     catch
                     {
-
+                        Toast.MakeText(this, "Auto-save failed", ToastLength.Short).Show();
                     }
                 }
                 await Task.Delay(int.Parse(AppData.AutoSaveTime) * 1000);
