@@ -62,15 +62,15 @@ namespace Notepad.Activities.OpenFile
                 }
                 (o as SwipeRefreshLayout).Refreshing = false;
             };
-            FindViewById<RelativeLayout>(Resource.Id.fentefen).Touch += (e, o) =>
+            FindViewById<RelativeLayout>(Resource.Id.fentefen).Touch += (o, e) =>
             {
-                switch (o.Event.Action)
+                switch (e.Event.Action)
                 {
                     case MotionEventActions.Down:
-                        (e as RelativeLayout).SetBackgroundColor(Color.Argb(100, 0, 0, 0));
+                        (o as RelativeLayout).SetBackgroundColor(Color.Argb(100, 0, 0, 0));
                         break;
                     case MotionEventActions.Up:
-                        (e as RelativeLayout).SetBackgroundColor(Color.Argb(0, 0, 0, 0));
+                        (o as RelativeLayout).SetBackgroundColor(Color.Argb(0, 0, 0, 0));
                         OnBackPressed();
                         break;
                 }
@@ -324,9 +324,9 @@ namespace Notepad.Activities.OpenFile
             (sender as LinearLayout).SetBackgroundColor(Color.Argb(0, 0, 0, 0));
             //Animation
             myList.RemoveAllViews();
-            Intent NApage = new Intent(this, typeof(Home_Activity));
-            NApage.PutExtra("FilePath", (sender as LinearLayout).TransitionName);
-            StartActivity(NApage);
+            Intent home = new Intent(this, typeof(Home_Activity));
+            home.PutExtra("FilePath", (sender as LinearLayout).TransitionName);
+            StartActivity(home);
             Finish();
         }
     }

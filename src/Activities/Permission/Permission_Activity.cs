@@ -47,7 +47,7 @@ namespace Notepad.Activities.Permission
                 Finish();
             }
 
-            FindViewById<Button>(Resource.Id.permission).Click += (e, o) =>
+            FindViewById<Button>(Resource.Id.permission).Click += (o, e) =>
             {
                 if (IsPermissionGranted())
                 {
@@ -57,19 +57,19 @@ namespace Notepad.Activities.Permission
                 else
                 {
                     takePermission();
-                    (e as Button).Enabled = false;
+                    (o as Button).Enabled = false;
                 }
             };
 
-            FindViewById<RelativeLayout>(Resource.Id.fentefen).Touch += async (e, o) =>
+            FindViewById<RelativeLayout>(Resource.Id.fentefen).Touch += async (o, e) =>
             {
-                switch (o.Event.Action)
+                switch (e.Event.Action)
                 {
                     case MotionEventActions.Down:
-                        (e as RelativeLayout).SetBackgroundColor(Color.Argb(100, 0, 0, 0));
+                        (o as RelativeLayout).SetBackgroundColor(Color.Argb(100, 0, 0, 0));
                         break;
                     case MotionEventActions.Up:
-                        (e as RelativeLayout).SetBackgroundColor(Color.Argb(0, 0, 0, 0));
+                        (o as RelativeLayout).SetBackgroundColor(Color.Argb(0, 0, 0, 0));
                         OnBackPressed();
                         break;
                 }

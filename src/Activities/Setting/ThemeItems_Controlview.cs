@@ -191,9 +191,9 @@ namespace Notepad.Activities.Setting
                 await Task.Delay(2200);
             }
         }
-        public void StopAnimations(bool bl)
+        public void StopAnimations(bool animation)
         {
-            Animation = bl;
+            Animation = animation;
         }
     }
 }
