@@ -87,7 +87,7 @@ namespace Android.OS
 {
     public class Bundle { }
     public interface IBinder { }
-    public enum BuildVersionCodes { }
+    public enum BuildVersionCodes { R = 30 }
 
     public static class Build
     {

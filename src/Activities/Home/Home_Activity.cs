@@ -468,7 +468,7 @@ namespace Notepad.Activities.Home
         }
         private bool IsPermissionGranted()
         {
-            if ((int)Build.VERSION.SdkInt >= 30)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.R)
             {
                 return Android.OS.Environment.IsExternalStorageManager;
             }
@@ -478,7 +478,7 @@ namespace Notepad.Activities.Home
                 {
                     if (ContextCompat.CheckSelfPermission(ApplicationContext, Android.Manifest.Permission.WriteExternalStorage) == PackageManager.CheckPermission(Android.Content.PM.Permission.Granted.ToString(), PackageName))
                     {
-                        return !(ContextCompat.CheckSelfPermission(ApplicationContext, "android.permission.MANAGE_EXTERNAL_STORAGE") == PackageManager.CheckPermission(Android.Content.PM.Permission.Granted.ToString(), PackageName));
+                        return !(ContextCompat.CheckSelfPermission(ApplicationContext, Android.Manifest.Permission.ManageExternalStorage) == PackageManager.CheckPermission(Android.Content.PM.Permission.Granted.ToString(), PackageName));
                     }
                 }
                 return true;

@@ -261,7 +261,7 @@ namespace Notepad.Activities.OpenFile
 
         private bool IsPermissionGranted()
         {
-            if ((int)Build.VERSION.SdkInt >= 30)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.R)
             {
                 if (Android.OS.Environment.IsExternalStorageManager)
                 {
@@ -278,7 +278,7 @@ namespace Notepad.Activities.OpenFile
                 {
                     if (ContextCompat.CheckSelfPermission(ApplicationContext, Manifest.Permission.WriteExternalStorage) == PackageManager.CheckPermission(Android.Content.PM.Permission.Granted.ToString(), PackageName))
                     {
-                        if (ContextCompat.CheckSelfPermission(ApplicationContext, "android.permission.MANAGE_EXTERNAL_STORAGE") != PackageManager.CheckPermission(Android.Content.PM.Permission.Granted.ToString(), PackageName))
+                        if (ContextCompat.CheckSelfPermission(ApplicationContext, Manifest.Permission.ManageExternalStorage) != PackageManager.CheckPermission(Android.Content.PM.Permission.Granted.ToString(), PackageName))
                         {
                             return true;
                         }

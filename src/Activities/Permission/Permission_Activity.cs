@@ -104,7 +104,7 @@ namespace Notepad.Activities.Permission
 
         private bool IsPermissionGranted()
         {
-            if ((int)Build.VERSION.SdkInt >= 30)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.R)
             {
                 if (Android.OS.Environment.IsExternalStorageManager)
                 {
@@ -121,7 +121,7 @@ namespace Notepad.Activities.Permission
                 {
                     if (ContextCompat.CheckSelfPermission(ApplicationContext, Manifest.Permission.WriteExternalStorage) == PackageManager.CheckPermission(Android.Content.PM.Permission.Granted.ToString(), PackageName))
                     {
-                        if (ContextCompat.CheckSelfPermission(ApplicationContext, "android.permission.MANAGE_EXTERNAL_STORAGE") != PackageManager.CheckPermission(Android.Content.PM.Permission.Granted.ToString(), PackageName))
+                        if (ContextCompat.CheckSelfPermission(ApplicationContext, Manifest.Permission.ManageExternalStorage) != PackageManager.CheckPermission(Android.Content.PM.Permission.Granted.ToString(), PackageName))
                         {
                             return true;
                         }
@@ -149,12 +149,12 @@ namespace Notepad.Activities.Permission
         }
         private void takePermission()
         {
-            if ((int)Build.VERSION.SdkInt >= 30)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.R)
             {
                 try
                 {
                     Intent intent = new Intent(Settings.ActionManageAppAllFilesAccessPermission);
-                    intent.AddCategory("android.intent.category.DEFAULT");
+                    intent.AddCategory(Intent.CategoryDefault);
                     intent.SetData(Android.Net.Uri.Parse(String.Format("package:{0}", PackageName)));
                     StartActivityForResult(intent, 100);
                 }

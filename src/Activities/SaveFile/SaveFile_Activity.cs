@@ -354,7 +354,7 @@ namespace Notepad.Activities.SaveFile
 
         private bool IsPermissionGranted()
         {
-            if ((int)Build.VERSION.SdkInt >= 30)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.R)
             {
                 if (!Android.OS.Environment.IsExternalStorageManager)
                     return false;
