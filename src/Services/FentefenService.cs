@@ -40,8 +40,6 @@ namespace Notepad
                 File.Delete(Path.Combine(FileSystem.AppDataDirectory, "AppData.fentefen"));
             }
 
-            ApplicationDataModel oModel = new ApplicationDataModel();
-
             MemoryStream ms = new MemoryStream();
             BinaryWriter bw = new BinaryWriter(ms);
 
@@ -161,166 +159,165 @@ namespace Notepad
             }
         }
 
-        public int FileIcon(string extention)
+        public int FileIcon(string extension)
         {
-            string Extension = extention;
-            if (Extension == ".jpg" || Extension == ".jpeg")
+            if (extension == ".jpg" || extension == ".jpeg")
             {
                 return Resource.Drawable.jpg;
             }
-            else if (Extension == ".cs")
+            else if (extension == ".cs")
             {
                 return Resource.Drawable.cs;
             }
-            else if (Extension == ".png")
+            else if (extension == ".png")
             {
                 return Resource.Drawable.png;
             }
-            else if (Extension == ".ai")
+            else if (extension == ".ai")
             {
                 return Resource.Drawable.ai;
             }
-            else if (Extension == ".apk")
+            else if (extension == ".apk")
             {
                 return Resource.Drawable.apk;
             }
-            else if (Extension == ".asp" || Extension == ".aspx" || Extension == ".axd" || Extension == ".asx" || Extension == ".asmx" || Extension == ".ashx")
+            else if (extension == ".asp" || extension == ".aspx" || extension == ".axd" || extension == ".asx" || extension == ".asmx" || extension == ".ashx")
             {
                 return Resource.Drawable.asp;
             }
-            else if (Extension == ".avi")
+            else if (extension == ".avi")
             {
                 return Resource.Drawable.avi;
             }
-            else if (Extension == ".c")
+            else if (extension == ".c")
             {
                 return Resource.Drawable.c;
             }
-            else if (Extension == ".cmf")
+            else if (extension == ".cmf")
             {
                 return Resource.Drawable.cmf;
             }
-            else if (Extension == ".cpp")
+            else if (extension == ".cpp")
             {
                 return Resource.Drawable.cpp;
             }
-            else if (Extension == ".css")
+            else if (extension == ".css")
             {
                 return Resource.Drawable.css;
             }
-            else if (Extension == ".dart")
+            else if (extension == ".dart")
             {
                 return Resource.Drawable.dart;
             }
-            else if (Extension == ".dll")
+            else if (extension == ".dll")
             {
                 return Resource.Drawable.dll;
             }
-            else if (Extension == ".docx")
+            else if (extension == ".docx")
             {
                 return Resource.Drawable.docx;
             }
-            else if (Extension == ".exe")
+            else if (extension == ".exe")
             {
                 return Resource.Drawable.exe;
             }
-            else if (Extension == ".html" || Extension == ".htm" || Extension == ".xhtml" || Extension == ".jhtml")
+            else if (extension == ".html" || extension == ".htm" || extension == ".xhtml" || extension == ".jhtml")
             {
                 return Resource.Drawable.html;
             }
-            else if (Extension == ".java")
+            else if (extension == ".java")
             {
                 return Resource.Drawable.java;
             }
-            else if (Extension == ".js")
+            else if (extension == ".js")
             {
                 return Resource.Drawable.js;
             }
-            else if (Extension == ".kt")
+            else if (extension == ".kt")
             {
                 return Resource.Drawable.kt;
             }
-            else if (Extension == ".mov")
+            else if (extension == ".mov")
             {
                 return Resource.Drawable.mov;
             }
-            else if (Extension == ".mp3")
+            else if (extension == ".mp3")
             {
                 return Resource.Drawable.mp3;
             }
-            else if (Extension == ".mp4")
+            else if (extension == ".mp4")
             {
                 return Resource.Drawable.mp4;
             }
-            else if (Extension == ".pdf")
+            else if (extension == ".pdf")
             {
                 return Resource.Drawable.pdf;
             }
-            else if (Extension == ".php")
+            else if (extension == ".php")
             {
                 return Resource.Drawable.php;
             }
-            else if (Extension == ".pl")
+            else if (extension == ".pl")
             {
                 return Resource.Drawable.pl;
             }
-            else if (Extension == ".pptx")
+            else if (extension == ".pptx")
             {
                 return Resource.Drawable.pptx;
             }
-            else if (Extension == ".psd")
+            else if (extension == ".psd")
             {
                 return Resource.Drawable.psd;
             }
-            else if (Extension == ".py")
+            else if (extension == ".py")
             {
                 return Resource.Drawable.py;
             }
-            else if (Extension == ".rar")
+            else if (extension == ".rar")
             {
                 return Resource.Drawable.rar;
             }
-            else if (Extension == ".raw")
+            else if (extension == ".raw")
             {
                 return Resource.Drawable.raw;
             }
-            else if (Extension == ".rb")
+            else if (extension == ".rb")
             {
                 return Resource.Drawable.rb;
             }
-            else if (Extension == ".fentefen")
+            else if (extension == ".fentefen")
             {
                 return Resource.Drawable.fentefen;
             }
-            else if (Extension == ".txt")
+            else if (extension == ".txt")
             {
                 return Resource.Drawable.txt;
             }
-            else if (Extension == ".vsdx")
+            else if (extension == ".vsdx")
             {
                 return Resource.Drawable.vsdx;
             }
-            else if (Extension == ".wav")
+            else if (extension == ".wav")
             {
                 return Resource.Drawable.wav;
             }
-            else if (Extension == ".xaml" || Extension == ".xml")
+            else if (extension == ".xaml" || extension == ".xml")
             {
                 return Resource.Drawable.xaml;
             }
-            else if (Extension == ".xd")
+            else if (extension == ".xd")
             {
                 return Resource.Drawable.xd;
             }
-            else if (Extension == ".zip")
+            else if (extension == ".zip")
             {
                 return Resource.Drawable.zip;
             }
-            else if (Extension == ".xlsx")
+            else if (extension == ".xlsx")
             {
                 return Resource.Drawable.xlsx;
             }
-            else if (Extension == ".xml")
+            else if (extension == ".xml")
             {
                 return Resource.Drawable.xml;
             }

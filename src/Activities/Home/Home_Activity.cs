@@ -25,7 +25,7 @@ namespace Notepad.Activities.Home
     public class Home_Activity : AppCompatActivity
     {
 
-        Models.ApplicationDataModel AppData;
+        ApplicationDataModel AppData;
         EditText TxtMain;
         string SavePath = "";
         string LastText = "";
@@ -176,7 +176,7 @@ namespace Notepad.Activities.Home
                                 }
                             }
                         }
-                        toolbar = new Toolbar_ControlView(FindViewById<LinearLayout>(Resource.Id.borderRibbon), TxtMain, new Action(replace.Show), tempfile.Alignment, (int)tempfile.Fontsize);
+                        toolbar = new Toolbar_ControlView(FindViewById<LinearLayout>(Resource.Id.borderRibbon), TxtMain, new Action(replace.Show), tempfile.Alignment, tempfile.Fontsize);
                         await Task.Delay(10);
                         loading.Hide();
                     }

@@ -46,7 +46,7 @@ namespace Notepad.Activities.OpenFile
 
         async Task FENTEFEN()
         {
-            CurrentPath = basePath = Android.OS.Environment.ExternalStorageDirectory.AbsolutePath.ToString();
+            CurrentPath = basePath = Android.OS.Environment.ExternalStorageDirectory.AbsolutePath;
             FindViewById<TextView>(Resource.Id.FilePath).Text = "Home/";
             loading = new Loading_ControlView(FindViewById<LinearLayout>(Resource.Id.loading));
             myList = FindViewById<LinearLayout>(Resource.Id.myList);

@@ -170,8 +170,7 @@ namespace Notepad.Activities.Setting
                         light.SetImageResource(Resource.Drawable.ill9);
                         break;
                 }
-                int j = i;
-                i = ++j;
+                i++;
                 if (i == 10)
                     i = 1;
                 await Task.Delay(100);
